@@ -42,7 +42,7 @@ public class GameController : MonoBehaviour
     public InputField playerNameInput;
     public GameObject titleSceen;
 
-    protected string apiUrl = "http://203.0.113.10/leaderboards/";
+    public string apiUrl = "http://203.0.113.10/leaderboards/";
     protected float currentDepth;
     public bool acceptPlayerInput;
     public Light2D globalLight;

@@ -17,10 +17,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o != null && o.IsAlive();
 
-        public static void Destroy(Object obj)
-        {
-            obj.destroyed = true;
-        }
+        public static void Destroy(Object obj) => obj.destroyed = true;
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -63,16 +60,10 @@ namespace UnityEngine
             }
         }
 
-        static object Mapped(object value, Dictionary<Object, Object> map)
-        {
-            return value is Object o && map.TryGetValue(o, out Object copy) ? copy : value;
-        }
+        static object Mapped(object value, Dictionary<Object, Object> map) => value is Object o && map.TryGetValue(o, out Object copy) ? copy : value;
 
         // Host: the components of type T on active objects, in the order they were made.
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return GameObject.all.Where(g => g.activeInHierarchy && g.IsAlive()).SelectMany(g => g.components.OfType<T>()).ToArray();
-        }
+        public static T[] FindObjectsOfType<T>() where T : Object => GameObject.all.Where(g => g.activeInHierarchy && g.IsAlive()).SelectMany(g => g.components.OfType<T>()).ToArray();
     }
 
     public class GameObject : Object
@@ -90,7 +81,8 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            transform = AddComponent<Transform>();
+            transform = new Transform { gameObject = this };
+            components.Add(transform);
             all.Add(this);
         }
 
@@ -178,18 +170,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() => gameObject.Tree().SelectMany(g => g.components.OfType<T>()).ToArray();
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
-        }
+        public T GetComponentInParent<T>() => GetComponent<T>() != null || transform.parent == null ? GetComponent<T>() : transform.parent.GetComponentInParent<T>();
 
         public bool CompareTag(string tag) => gameObject.tag == tag;
     }
@@ -201,17 +182,17 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        List<Stack<IEnumerator>> routines = new List<Stack<IEnumerator>>();
-        List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
+        List<(Stack<IEnumerator> stack, int frame)> routines = new List<(Stack<IEnumerator>, int)>();
 
-        // Runs at once to its first wait; a yielded IEnumerator runs nested, anything else waits a frame.
+        // Runs at once to its first wait; a yielded IEnumerator runs nested, anything else waits
+        // until the next frame.
         public void StartCoroutine(IEnumerator routine)
         {
             var stack = new Stack<IEnumerator>();
             stack.Push(routine);
             if (Step(stack))
             {
-                routines.Add(stack);
+                routines.Add((stack, Host.frame));
             }
         }
 
@@ -235,29 +216,25 @@ namespace UnityEngine
             return false;
         }
 
-        public void Invoke(string methodName, float time)
+        // Counts scaled time.
+        public void Invoke(string methodName, float time) => StartCoroutine(After(methodName, time));
+
+        IEnumerator After(string methodName, float time)
         {
-            invokes.Add(new KeyValuePair<string, float>(methodName, time));
+            for (float left = time; left > 0; left -= Time.deltaTime)
+            {
+                yield return null;
+            }
+            Host.Send(this, methodName);
         }
 
         internal void Tick()
         {
-            foreach (Stack<IEnumerator> stack in routines.ToArray())
+            foreach ((Stack<IEnumerator> stack, int frame) routine in routines.ToArray())
             {
-                if (!Step(stack))
+                if (routine.frame < Host.frame && !Step(routine.stack))
                 {
-                    routines.Remove(stack);
-                }
-            }
-            for (int i = invokes.Count - 1; i >= 0; i--)
-            {
-                string method = invokes[i].Key;
-                float left = invokes[i].Value - Time.deltaTime;
-                invokes[i] = new KeyValuePair<string, float>(method, left);
-                if (left <= 0)
-                {
-                    invokes.RemoveAt(i);
-                    Host.Send(this, method);
+                    routines.Remove(routine);
                 }
             }
         }
@@ -292,6 +269,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static float physicsTime;
+        internal static int frame;
 
         // Messages are found by name, public or not.
         internal static void Send(Component component, string message, object argument = null)
@@ -316,6 +294,7 @@ namespace UnityEngine
 
         public static void Frame(float dt)
         {
+            frame++;
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.unscaledTime += dt;

@@ -14,7 +14,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 up => new Vector2(0, 1);
         public static Vector2 down => new Vector2(0, -1);
 
         public float magnitude => MathF.Sqrt(x * x + y * y);
@@ -96,7 +95,8 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Clamp01(float value) => Clamp(value, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float Round(float f) => MathF.Round(f);
+        // Never -0: the engine's runtime prints it as 0.
+        public static float Round(float f) => MathF.Round(f) + 0f;
         public static float Ceil(float f) => MathF.Ceiling(f);
     }
 
