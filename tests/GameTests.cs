@@ -218,6 +218,17 @@ public class GameTests
     }
 
     [Fact]
+    public void ANewBestIsUploadedAndListedOnTheTitleScreen()
+    {
+        using var server = LeaderboardServer.Start(new[] { "--urls", "http://localhost:5057", "--Logging:LogLevel:Default=Warning" });
+        Load("http://localhost:5057/leaderboards/");
+        Play("name Ann", "start", "mouse 2 -5", "wait 2");
+        Player.TakeDamage(100);
+        Play("wait 3.5", "restart");
+        Assert.Contains("#1 Ann 45 m", Play("wait 0.1"));
+    }
+
+    [Fact]
     public void TheNameIsSavedAtOnceAndShownAtTheNextStart()
     {
         Load();
