@@ -17,7 +17,7 @@ public class Blink : MonoBehaviour
     {
         Color32 color = text.color;
         // Uses unscaled time so the blink keeps going while the game is slowed for menus.
-        color.a = (byte) ((Mathf.PingPong(Time.unscaledTime, (1f - min)/ speed) + min) * 255f * speed);
+        color.a = (byte) ((Mathf.PingPong(Time.unscaledTime, (1f - min)/ speed) * speed + min) * 255f);
         text.color = color;
     }
 }
