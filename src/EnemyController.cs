@@ -90,9 +90,9 @@ public class EnemyController : MonoBehaviour
         }
     }
 
-    void OnTriggerStay2D(Collider2D collider)
+    void OnTriggerStay2D(Collider2D collision)
     {
-        if (collider.CompareTag("Player"))
+        if (collision.CompareTag("Player"))
         {
             // Contact damages both sides each frame, scaled by frame time.
             TakeDamage(PlayerController.Instance.GetDamagePerSecond() * Time.deltaTime);

@@ -166,11 +166,11 @@ public class PlayerController : MonoBehaviour
         isGrounded = false;
         RaycastHit2D hit;
 
-        foreach (Transform transform in groundCheck)
+        foreach (Transform point in groundCheck)
         {
             // Short downward rays from each check point; any hit on the World layer counts as
             // grounded.
-            hit = Physics2D.Raycast(transform.position, Vector2.down, 0.1f, LayerMask.GetMask("World"));
+            hit = Physics2D.Raycast(point.position, Vector2.down, 0.1f, LayerMask.GetMask("World"));
             if (hit.collider)
             {
                 isGrounded = true;
