@@ -56,7 +56,7 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
-        Vector2 newPosition = (Vector2) transform.position;
+        Vector2 newPosition = transform.position;
 
         if (oxygen > 0 && hitpoints > 0 && GameController.Instance.acceptPlayerInput)
         {
