@@ -126,7 +126,7 @@ public class PlayerController : MonoBehaviour
             }
 
             GameController.Instance.PlayOneShot(deathSfx, false);
-            // Game-over screen appears after three seconds of slowed-down-free time.
+            // Game-over screen appears three seconds later.
             Invoke("ShowGameOver", 3f);
         }
     }
