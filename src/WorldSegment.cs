@@ -58,9 +58,9 @@ public class WorldSegment : MonoBehaviour
         // One more enemy type unlocks every 1500 m: depth 3100 allows the first three.
         int maxEnemyDepthIndex = (int) Mathf.Ceil(GameController.Instance.GetDepth() / 1500.0f);
 
+        // At depth 0 the index is 0, so Random.Range returns 0 and the first enemy is used.
         if (maxEnemyDepthIndex > enemies.Length) 
         {
-            // At depth 0 the index is 0, so Random.Range returns 0 and the first enemy is used.
             maxEnemyDepthIndex = enemies.Length;
         }
 
